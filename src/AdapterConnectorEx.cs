@@ -476,13 +476,12 @@ namespace Adapter.AdapterConnector
         /// <returns></returns>
         public bool WriteAllNTFFROMInRAM(byte slave, byte ntfSlaveAddress, Register[] registers, int sleepTime = 1)
         {
-            // One less than the number of register names; the loop stops here, so the last
-            // register is never written.
-            int registorLength = Enum.GetNames(typeof(FRomRegisterName)).Length - 1;
+            // The number of register names; the loop writes every one of them.
+            int registorLength = Enum.GetNames(typeof(FRomRegisterName)).Length;
             int packetLength = 1; // it mean batches
             // The array must hold exactly one entry per register name, or false is returned before
             // anything is sent.
-            if (registers.Length - 1 != registorLength)
+            if (registers.Length != registorLength)
             {
                 return false;
             }
