@@ -1,7 +1,6 @@
 using System;
 using System.IO.Ports;
 using System.Linq;
-using Adapter.AdapterConnector;
 using AdapterDevice;
 using ModbusMaster;
 using NTFMaster.Common;
