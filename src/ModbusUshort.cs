@@ -17,9 +17,8 @@ namespace Adapter.AdapterConnector
 
         public override bool Equals(object obj)
         {
-            // Compares the boxed ushort with obj, so it is true only when obj is itself a ushort
-            // of the same value.
-            return value.Equals(obj);
+            // True when obj is a ModbusUshort or a ushort of the same value.
+            return value.Equals(obj is ModbusUshort other ? other.value : obj);
         }
 
         public override int GetHashCode()

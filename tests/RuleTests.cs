@@ -4,7 +4,7 @@ using Xunit;
 namespace Adapter.AdapterConnector.Tests
 {
     /// <summary>
-    /// The decoding rules of the adapter's ERROR, WARN and INFO words.
+    /// The decoding rules of the adapter's ERROR, WARN and INFO words, and ModbusUshort's equality.
     /// </summary>
     public class RuleTests
     {
@@ -29,6 +29,15 @@ namespace Adapter.AdapterConnector.Tests
             Assert.False(new AdapterWarn(0xFFFF).IsWarn(16) || new AdapterInfo(0xFFFF).IsInfo(-1));
             Assert.Throws<InvalidOperationException>(() => new AdapterWarn(0).GetFirstPriorityError());
             Assert.Throws<InvalidOperationException>(() => new AdapterInfo(0).GetFirstPriorityError());
+        }
+
+        [Fact]
+        public void ModbusUshortEqualsTheSameValue()
+        {
+            ModbusUshort value = 7;
+            Assert.True(value.Equals(value) && value.Equals(new ModbusUshort(7)) && value.Equals((ushort)7));
+            Assert.False(value.Equals(new ModbusUshort(8)));
+            Assert.Contains(new ModbusUshort(7), new System.Collections.Generic.HashSet<ModbusUshort> { value });
         }
     }
 }
