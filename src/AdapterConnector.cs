@@ -49,7 +49,7 @@ namespace Adapter.AdapterConnector
         public void ZeroAdjust(byte address, bool value = true)
         {
             // Zero adjustment is the first coil, Coil.ZERO_ADJUST, at offset 0.
-            ushort zeroAdjustOffset = 0;
+            ushort zeroAdjustOffset = (ushort)Coil.ZERO_ADJUST;
             modbus.WriteSingleCoil(address, zeroAdjustOffset, value);
         }
 

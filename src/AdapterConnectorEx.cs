@@ -156,9 +156,8 @@ namespace Adapter.AdapterConnector
 
         public ushort[] GetCurrentConsts(byte address)
         {
-            // Offset 6 is CURRENT_CONSTA; the two registers read are CURRENT_CONSTA and
-            // CURRENT_CONSTB.
-            ushort coefficientOffset = 6;
+            // The two registers read are CURRENT_CONSTA and CURRENT_CONSTB.
+            ushort coefficientOffset = (ushort)HoldingRegisterInternal.CURRENT_CONSTA;
             return modbus.ReadUshorts(address, ReadHoldingRegistersInternal, coefficientOffset, 2);
         }
 

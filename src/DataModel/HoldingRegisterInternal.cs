@@ -23,7 +23,7 @@ namespace Adapter.AdapterConnector.DataModel
         DIGITAL_VALUE_RESOLUTION,                                       //5
 
         /// <summary>
-        /// GetCurrentConsts reads from offset 6, so these must stay at 6 and 7.
+        /// GetCurrentConsts and SetCurrentConts use these two together, from CURRENT_CONSTA.
         /// </summary>
         CURRENT_CONSTA,                                                 //6  saved
         CURRENT_CONSTB,                                                 //7  saved
