@@ -392,8 +392,8 @@ namespace Adapter.AdapterConnector
             Register[] registers_0 = ReadNTFFROMInRAM(
                 slave,
                 ntfSlaveAddress,
-                (FRomRegisterName)Enum.ToObject(typeof(FRomRegisterName), 0),
-                (ushort)(40)
+                (FRomRegisterName)0,
+                40
                 );
 
             // Waits between requests; the default is 100 ms.
@@ -402,8 +402,8 @@ namespace Adapter.AdapterConnector
             Register[] registers_40 = ReadNTFFROMInRAM(
                 slave,
                 ntfSlaveAddress,
-                (FRomRegisterName)Enum.ToObject(typeof(FRomRegisterName), 40),
-                (ushort)(40)
+                (FRomRegisterName)40,
+                40
                 );
 
             Thread.Sleep(sleepTime);
@@ -411,7 +411,7 @@ namespace Adapter.AdapterConnector
             Register[] registers_80 = ReadNTFFROMInRAM(
                 slave,
                 ntfSlaveAddress,
-                (FRomRegisterName)Enum.ToObject(typeof(FRomRegisterName), 80),
+                (FRomRegisterName)80,
                 (ushort)(Enum.GetNames(typeof(FRomRegisterName)).Length - 80)
                 );
 
@@ -433,8 +433,8 @@ namespace Adapter.AdapterConnector
             Register[] registers_0 = ReadNTFFROMInROM(
                 slave,
                 ntfSlaveAddress,
-                (FRomRegisterName)Enum.ToObject(typeof(FRomRegisterName), 0),
-                (ushort)(40)
+                (FRomRegisterName)0,
+                40
                 );
 
             Thread.Sleep(sleepTime);
@@ -442,8 +442,8 @@ namespace Adapter.AdapterConnector
             Register[] registers_40 = ReadNTFFROMInROM(
                 slave,
                 ntfSlaveAddress,
-                (FRomRegisterName)Enum.ToObject(typeof(FRomRegisterName), 40),
-                (ushort)(40)
+                (FRomRegisterName)40,
+                40
                 );
 
             Thread.Sleep(sleepTime);
@@ -452,7 +452,7 @@ namespace Adapter.AdapterConnector
             Register[] registers_80 = ReadNTFFROMInROM(
                 slave,
                 ntfSlaveAddress,
-                (FRomRegisterName)Enum.ToObject(typeof(FRomRegisterName), 80),
+                (FRomRegisterName)80,
                 (ushort)(Enum.GetNames(typeof(FRomRegisterName)).Length - 80)
                 );
 
@@ -537,8 +537,8 @@ namespace Adapter.AdapterConnector
             return ReadNTFSRAM(
                 slave,
                 ntfSlaveAddress,
-                (SRamRegisterName)Enum.ToObject(typeof(SRamRegisterName), 0),
-                (ushort)(Enum.GetNames(typeof(SRamRegisterName)).Length)
+                (SRamRegisterName)0,
+                (ushort)Enum.GetNames(typeof(SRamRegisterName)).Length
                 );
         }
 

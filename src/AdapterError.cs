@@ -64,7 +64,7 @@ namespace Adapter.AdapterConnector
                 {
                     bit <<= 1;
                 }
-                if ((((uint)register) & bit) == bit)
+                if ((register & bit) == bit)
                 {
                     isError = true;
                 }
@@ -89,9 +89,9 @@ namespace Adapter.AdapterConnector
             uint bit = 1;
             for (int i = 0; i < 16; i++)
             {
-                if ((((uint)register) & bit) == bit)
+                if ((register & bit) == bit)
                 {
-                    return (Names)Enum.ToObject(typeof(Names), i);
+                    return (Names)i;
                 }
                 bit <<= 1;
             }
