@@ -81,7 +81,7 @@ namespace Adapter.AdapterConnector
         {
             ushort coilOffset = 0;
             // CoilInternal has one member, so this reads one coil.
-            ushort coilCount = (ushort)System.Enum.GetValues(typeof(CoilInternal)).Length;
+            ushort coilCount = (ushort)Enum.GetValues(typeof(CoilInternal)).Length;
             return modbus.ReadBits(address, ReadCoilsInternal, coilOffset, coilCount);
         }
 
@@ -92,7 +92,7 @@ namespace Adapter.AdapterConnector
         /// <param name="values">coil value</param>
         public void SetCoilsInternal(byte address, bool[] values)
         {
-            int coilInternalCount = System.Enum.GetValues(typeof(CoilInternal)).Length;
+            int coilInternalCount = Enum.GetValues(typeof(CoilInternal)).Length;
             // A length mismatch skips the write and gives no error.
             if (values.Length == coilInternalCount)
             {
@@ -109,7 +109,7 @@ namespace Adapter.AdapterConnector
         public bool[] GetDiscreteInputsInternal(byte address)
         {
             ushort discreteInputOffset = 0;
-            ushort discreteInputCount = (ushort)System.Enum.GetValues(typeof(DiscreteInputInternal)).Length;
+            ushort discreteInputCount = (ushort)Enum.GetValues(typeof(DiscreteInputInternal)).Length;
             return modbus.ReadBits(address, ReadDiscreteInputsInternal, discreteInputOffset, discreteInputCount);
         }
 
@@ -121,7 +121,7 @@ namespace Adapter.AdapterConnector
         public ushort[] GetHoldingRegistersInternal(byte address)
         {
             ushort holdingRegisterOffset = 0;
-            ushort holdingRegisterCount = (ushort)System.Enum.GetValues(typeof(HoldingRegisterInternal)).Length;
+            ushort holdingRegisterCount = (ushort)Enum.GetValues(typeof(HoldingRegisterInternal)).Length;
             return modbus.ReadUshorts(address, ReadHoldingRegistersInternal, holdingRegisterOffset, holdingRegisterCount);
         }
 
@@ -132,7 +132,7 @@ namespace Adapter.AdapterConnector
         /// <param name="values">register value</param>
         public void SetHoldingRegistersInternal(byte address, ushort[] values)
         {
-            ushort holdingRegisterCount = (ushort)System.Enum.GetValues(typeof(HoldingRegisterInternal)).Length;
+            ushort holdingRegisterCount = (ushort)Enum.GetValues(typeof(HoldingRegisterInternal)).Length;
             // Only a full image of every HoldingRegisterInternal member is written, starting at
             // offset 0.
             if (values.Length == holdingRegisterCount)
@@ -150,7 +150,7 @@ namespace Adapter.AdapterConnector
         public ushort[] GetInputeRegistersInternal(byte address)
         {
             ushort inputRegisterOffset = 0;
-            ushort inputRegisterCount = (ushort)System.Enum.GetValues(typeof(InputRegisterInternal)).Length;
+            ushort inputRegisterCount = (ushort)Enum.GetValues(typeof(InputRegisterInternal)).Length;
             return modbus.ReadUshorts(address, ReadInputRegistersInternal, inputRegisterOffset, inputRegisterCount);
         }
 
@@ -200,7 +200,7 @@ namespace Adapter.AdapterConnector
             // The length byte is cast without a check, so a frame longer than 255 bytes wraps; a
             // 300-byte frame is sent with a length byte of 44.
             sendEncapsulatedCode[1] = (byte)encapsulatedCodes.Length; //can send encapsulated code length max 0xFF.
-            System.Buffer.BlockCopy(encapsulatedCodes, 0, sendEncapsulatedCode, 2, encapsulatedCodes.Length);
+            Buffer.BlockCopy(encapsulatedCodes, 0, sendEncapsulatedCode, 2, encapsulatedCodes.Length);
 
             try
             {
