@@ -124,8 +124,8 @@ namespace Adapter.AdapterConnector
         public ushort GetCurrentMeasurement(byte address)
         {
             // Reads a single register and returns element 0 only.
-            ushort OffsetMeasurement = (ushort)InputRegister.CURRENT_MEASURMENT;
-            return modbus.ReadInputRegisters(address, OffsetMeasurement, 1)[0];
+            ushort measurementOffset = (ushort)InputRegister.CURRENT_MEASURMENT;
+            return modbus.ReadInputRegisters(address, measurementOffset, 1)[0];
         }
     }
 }

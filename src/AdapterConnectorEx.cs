@@ -70,7 +70,7 @@ namespace Adapter.AdapterConnector
 
         #region Use adapter original protocol
 
-        #region private registors
+        #region internal registers
 
         /// <summary>
         /// Converts the Read Coil(s) to ModbusMaster.ModbusRtuMaster.ReadBits
@@ -476,26 +476,26 @@ namespace Adapter.AdapterConnector
         public bool WriteAllNTFFROMInRAM(byte slave, byte ntfSlaveAddress, Register[] registers, int sleepTime = 1)
         {
             // The number of register names; the loop writes every one of them.
-            int registorLength = Enum.GetNames(typeof(FRomRegisterName)).Length;
+            int registerLength = Enum.GetNames(typeof(FRomRegisterName)).Length;
             int packetLength = 1; // it mean batches
             // The array must hold exactly one entry per register name, or false is returned before
             // anything is sent.
-            if (registers.Length != registorLength)
+            if (registers.Length != registerLength)
             {
                 return false;
             }
 
-            for (int i = 0; i < registorLength; i++)
+            for (int i = 0; i < registerLength; i++)
             {
 
-                int length = registorLength - i;
+                int length = registerLength - i;
 
                 // Since packetLength is 1, each request writes a single register.
                 length = Math.Min(length, packetLength);
 
                 // Each register gets up to three attempts; only an exception starts another
                 // attempt, and a false reply ends the whole method.
-                for (int Retry = 0; Retry < 3; Retry++)
+                for (int retry = 0; retry < 3; retry++)
                 {
                     try
                     {
@@ -506,7 +506,7 @@ namespace Adapter.AdapterConnector
                     }
                     catch (Exception e)
                     {
-                        if (Retry != 2)
+                        if (retry != 2)
                         {
                             continue;
                         }
